@@ -175,6 +175,9 @@ namespace Modul_B_WPF
             if (serialPort.IsOpen)
             {
                 Auswerten();
+                // Stop the timer before closing, as on disconnect, so that no tick reaches
+                // BytesToRead on the closed port.
+                timer.Stop();
                 // Same all-off frame as on disconnect, sent once before the port closes with the
                 // window.
                 serialPort.Write("AAAAAAAAAAAAAAAA-LLLLLLLLLLLLLLLL");
